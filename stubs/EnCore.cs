@@ -1,5 +1,4 @@
-// Stand-in for the EnCore framework that loads this module: modules register services through a
-// batch, and iOS events reach every subscriber.
+// Stand-in for the EnCore framework that loads this module.
 using System;
 using UserNotifications;
 

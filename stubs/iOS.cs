@@ -1,5 +1,4 @@
-// Stand-in for the iOS SDK, which needs a device: only what src/ calls. Whoever plays the device
-// sets its system version and calls the center's Delegate, as iOS does.
+// Stand-in for the iOS SDK: only what src/ calls. Whoever plays iOS sets the system version.
 using System;
 using System.Collections.Generic;
 using Foundation;
@@ -43,7 +42,7 @@ namespace UIKit
 {
     public class UIDevice
     {
-        public static UIDevice CurrentDevice { get; } = new UIDevice();
+        public static UIDevice CurrentDevice { get; } = new();
 
         public Version SystemVersion { get; set; } = new Version(10, 0);
 
@@ -52,7 +51,7 @@ namespace UIKit
 
     public class UIApplication
     {
-        public static UIApplication SharedApplication { get; set; } = new UIApplication();
+        public static UIApplication SharedApplication { get; set; } = new();
 
         public UIUserNotificationSettings UserNotificationSettings { get; private set; }
 
@@ -82,7 +81,7 @@ namespace UserNotifications
 
     public class UNUserNotificationCenter
     {
-        public static UNUserNotificationCenter Current { get; set; } = new UNUserNotificationCenter();
+        public static UNUserNotificationCenter Current { get; set; } = new();
 
         public IUNUserNotificationCenterDelegate Delegate { get; set; }
 

@@ -11,19 +11,19 @@ using Xunit;
 // The stand-ins are shared static state.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test is the app's handler too, and plays iOS.
+// Each test is also the app's handler.
 public class NotificationDelegateTests : IPushNotificationsHandler
 {
-    readonly List<object> _calls = new List<object>();
-    readonly NSDictionary _userInfo = new NSDictionary { ["title"] = "Hello" };
+    readonly List<object> _calls = new();
+    readonly NSDictionary _userInfo = new() { ["title"] = "Hello" };
     readonly UNNotification _notification;
     Exception _throws;
 
     public NotificationDelegateTests()
     {
         UIDevice.CurrentDevice.SystemVersion = new Version(10, 0);
-        UIApplication.SharedApplication = new UIApplication();
-        UNUserNotificationCenter.Current = new UNUserNotificationCenter();
+        UIApplication.SharedApplication = new();
+        UNUserNotificationCenter.Current = new();
         _notification = new UNNotification(new UNNotificationRequest(new UNNotificationContent(_userInfo)));
     }
 
